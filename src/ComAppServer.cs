@@ -79,11 +79,10 @@ namespace AppServerBridge
                 var z = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return z == null ? DBNull.Value : z;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                var z = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return z == null ? DBNull.Value : z;
+                // The server may have applied the delta already, so it is not sent again.
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -287,6 +286,9 @@ namespace AppServerBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            // The replaced channel is aborted so that its connection and session are released.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<AppServerBridge.ServiceReference.IComAppServerWCF>(valueA, valueB).Channel;
         }
 
@@ -498,8 +500,8 @@ namespace AppServerBridge
         }
 
         /// <summary>
-        /// Reconnects and runs the SQL again after a communication error or timeout. A failure
-        /// during the retry reaches the caller unwrapped.
+        /// Reconnects and runs the SQL again after a communication error. A failure during the
+        /// retry reaches the caller unwrapped. A timeout is reported with Message.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -526,14 +528,10 @@ namespace AppServerBridge
                 pDataOUT = DataOut;
                 return resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] inParameters = (object[])pDataIN;
-                object[] DataOut;
-                int resultado = com.EjecutarSQL(inParameters, out DataOut, out pStError);
-                pDataOUT = DataOut;
-                return resultado;
+                // The server may have run the statement already, so it is not sent again.
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -148,18 +148,24 @@ namespace Tests
             int registros;
             servidor.AS_GetRecords("perdida", -1, out registros, 0, "", ref parametros, ref owner);
             Assert.Equal(0, registros);
-            PerderSesion();
-            Assert.Equal(0, servidor.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
-            Assert.Equal(new object[] { "SELECT 1", "ana", null }, salida);
         }
 
         [Fact]
         public void Una_sesion_perdida_llega_con_el_mensaje_de_inactividad_donde_no_se_reintenta()
         {
-            Conectar();
-            PerderSesion();
-            var fallo = Assert.Throws<COMException>(() => servidor.Generic(new object[] { "x" }, out salida));
-            Assert.Contains("El tiempo de inactividad ha sido superado", fallo.Message);
+            object owner = null;
+            int errores;
+            // AS_ApplyUpdates and EjecutarSQL write, so a timeout must not send them twice.
+            foreach (Action llamada in new Action[] {
+                () => servidor.Generic(new object[] { "x" }, out salida),
+                () => servidor.AS_ApplyUpdates("perdida", "paquete", 0, out errores, ref owner),
+                () => servidor.EjecutarSQL(new object[] { "UPDATE t SET a = 1" }, out salida, out error) })
+            {
+                Conectar();
+                PerderSesion();
+                var fallo = Assert.Throws<COMException>(llamada);
+                Assert.Contains("El tiempo de inactividad ha sido superado", fallo.Message);
+            }
         }
 
         [Fact]
