@@ -1,5 +1,4 @@
 using System;
-using System.Xml.Serialization;
 using Midas;
 using KactusDiscovery;
 using System.ServiceModel;
@@ -289,7 +288,7 @@ namespace AppServerBridge
             // The replaced channel is aborted so that its connection and session are released.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<AppServerBridge.ServiceReference.IComAppServerWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IComAppServerWCF>(valueA, valueB).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
