@@ -63,8 +63,8 @@ namespace AppServerBridge
             {
                 // A null result becomes DBNull so the COM caller gets a null variant instead of an
                 // empty reference.
-                var z = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return z == null ? DBNull.Value : z;
+                var resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return resultado == null ? DBNull.Value : resultado;
             }
             catch (FaultException e)
             {
@@ -75,8 +75,8 @@ namespace AppServerBridge
                 // Retries once after reconnecting. An exception thrown inside this catch is not
                 // handled by the later catch clauses, so it reaches the caller unwrapped.
                 InicializaServer();
-                var z = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return z == null ? DBNull.Value : z;
+                var resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return resultado == null ? DBNull.Value : resultado;
             }
             catch (TimeoutException e)
             {
@@ -344,10 +344,10 @@ namespace AppServerBridge
             }
             try
             {
-                object[] DataOut;
-                int Rs = com.Generic(dataInter, out DataOut);
-                pDataOUT = DataOut;
-                return Rs;
+                object[] dataOut;
+                int resultado = com.Generic(dataInter, out dataOut);
+                pDataOUT = dataOut;
+                return resultado;
             }
             catch (FaultException e)
             {
@@ -507,9 +507,9 @@ namespace AppServerBridge
             try
             {
                 object[] inParameters = (object[])pDataIN;
-                object[] DataOut;
-                int resultado = com.EjecutarSQL(inParameters, out DataOut, out pStError);
-                pDataOUT = DataOut;
+                object[] dataOut;
+                int resultado = com.EjecutarSQL(inParameters, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return resultado;
             }
             catch (FaultException e)
@@ -522,9 +522,9 @@ namespace AppServerBridge
                 // The cast is repeated because variables declared in the try block are out of
                 // scope here.
                 object[] inParameters = (object[])pDataIN;
-                object[] DataOut;
-                int resultado = com.EjecutarSQL(inParameters, out DataOut, out pStError);
-                pDataOUT = DataOut;
+                object[] dataOut;
+                int resultado = com.EjecutarSQL(inParameters, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return resultado;
             }
             catch (TimeoutException e)
