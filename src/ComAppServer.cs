@@ -99,7 +99,7 @@ namespace AppServerBridge
             if (Params is DBNull)
                 Params = "";
             // The contract takes object[], so a single value is wrapped, e.g. 5 becomes { 5 }.
-            object[] parms = Params is object[] && !(Params is DBNull) ? (object[])Params : new object[] { Params };
+            object[] parms = Params is object[] ? (object[])Params : new object[] { Params };
   
             try
             {
@@ -451,9 +451,7 @@ namespace AppServerBridge
         {
             try
             {
-                object[] programa = (object[])pDataIN;
-                int retorno = com.GenerarRMT(programa);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -477,8 +475,7 @@ namespace AppServerBridge
         {
             try
             {
-                object[] programa = (object[])pDataIN;
-                com.AsignaEmpresa(programa);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
